@@ -130,7 +130,7 @@ internal static class Interop
     {
         if (appState == null)
         {
-            ErrorCode.InvalidParameter.GetException("Response string for application state request can not be null");
+            throw ErrorCode.InvalidParameter.GetException("Response string for application state request can not be null");
         }
 
         Interop.CompleteStateRequest(appStateHandler, appState).ThrowIfFailed("Failed to complete state request");

@@ -34,7 +34,7 @@ namespace Tizen.Bixby
                 if (value != null)
                 {
                     _executionCallbacks.Add(key, value);
-                    Interop.SetActionExecutionCallback(key, ExecutionRequestCallback1);
+                    Interop.SetActionExecutionCallback(key, _callback);
                 }
                 else
                 {

@@ -4,7 +4,6 @@
  * bixby_stub_* exports play the service's side: they send requests and read back answers.
  */
 #include <limits.h>
-#include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -22,7 +21,8 @@ struct action {
     struct action *next;
 };
 
-/* Request handle h is requests[h - 1]; state requests have no action id. */
+/* The service's request number n is requests[n - 1]; the handle the app gets is that record's
+ * address, as a real service's would be. State requests have no action id. */
 struct request {
     char *action_id;
     char *answer;
@@ -32,7 +32,7 @@ static int initialized;
 static state_request_cb state_callback;
 static void *state_user_data;
 static struct action *actions;
-static struct request *requests;
+static struct request **requests;
 static int request_count;
 
 int bixby_initialize(void)
@@ -118,11 +118,11 @@ int bixby_unset_action_execution_cb(const char *action_id)
 /* The request behind a handle that was handed out for this kind and is not yet answered. */
 static struct request *find_request(void *handle, int is_action)
 {
-    intptr_t h = (intptr_t)handle;
-    if (h < 1 || h > request_count)
-        return NULL;
-    struct request *r = &requests[h - 1];
-    if (r->answer || (r->action_id != NULL) != is_action)
+    struct request *r = NULL;
+    for (int i = 0; i < request_count && !r; i++)
+        if (requests[i] == handle)
+            r = requests[i];
+    if (!r || r->answer || (r->action_id != NULL) != is_action)
         return NULL;
     return r;
 }
@@ -159,12 +159,12 @@ int bixby_get_action_name(void *handle, char **action_id)
     return BIXBY_ERROR_NONE;
 }
 
-/* Records a new request and returns its handle. */
+/* Records a new request and returns its number. */
 static int new_request(const char *action_id)
 {
     requests = realloc(requests, (request_count + 1) * sizeof *requests);
-    requests[request_count].answer = NULL;
-    requests[request_count].action_id = action_id ? strdup(action_id) : NULL;
+    requests[request_count] = calloc(1, sizeof **requests);
+    requests[request_count]->action_id = action_id ? strdup(action_id) : NULL;
     return ++request_count;
 }
 
@@ -173,7 +173,7 @@ int bixby_stub_send_app_state_request(void)
     if (!state_callback)
         return 0;
     int h = new_request(NULL);
-    state_callback((void *)(intptr_t)h, state_user_data);
+    state_callback(requests[h - 1], state_user_data);
     return h;
 }
 
@@ -183,13 +183,13 @@ int bixby_stub_send_action_request(const char *action_id, void *parameters)
     if (!a)
         return 0;
     int h = new_request(action_id);
-    a->callback((void *)(intptr_t)h, parameters, a->user_data);
+    a->callback(requests[h - 1], parameters, a->user_data);
     return h;
 }
 
-char *bixby_stub_get_answer(int handle)
+char *bixby_stub_get_answer(int request)
 {
-    if (handle < 1 || handle > request_count || !requests[handle - 1].answer)
+    if (request < 1 || request > request_count || !requests[request - 1]->answer)
         return NULL;
-    return strdup(requests[handle - 1].answer);
+    return strdup(requests[request - 1]->answer);
 }

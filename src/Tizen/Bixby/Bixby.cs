@@ -21,6 +21,12 @@ namespace Tizen.Bixby
         /// </summary>
         public static Dictionary<int, IntPtr> _requestKeyAddressMap;
 
+        /// <summary>
+        /// The last key handed out. Each request gets the next one, as a 64-bit native handle need
+        /// not fit an int.
+        /// </summary>
+        internal static int _lastRequestKey;
+
         private Bixby()
         {
             Interop.Log.Debug("[DV] Bixby service initialized started");
@@ -122,7 +128,7 @@ namespace Tizen.Bixby
 
             if (isDisposed || _stateRequestHandler == null) return;
 
-            int appStateHandlerKey = appStateHandler.ToInt32();
+            int appStateHandlerKey = ++_lastRequestKey;
             _requestKeyAddressMap.Add(appStateHandlerKey, appStateHandler);
 
             StateRequestEventArgs args = new StateRequestEventArgs(appStateHandlerKey);
@@ -137,7 +143,7 @@ namespace Tizen.Bixby
         {
             Interop.Log.Debug("Processing action execution request");
 
-            int actionHandlerKey = actionHandler.ToInt32();
+            int actionHandlerKey = ++_lastRequestKey;
             _requestKeyAddressMap.Add(actionHandlerKey, actionHandler);
 
             String name = " ";

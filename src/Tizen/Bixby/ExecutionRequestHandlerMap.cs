@@ -53,7 +53,7 @@ namespace Tizen.Bixby
         {
             Interop.Log.Debug("Processing action execution request");
 
-            int actionHandlerKey = actionHandler.ToInt32();
+            int actionHandlerKey = ++Bixby._lastRequestKey;
             Bixby._requestKeyAddressMap.Add(actionHandlerKey, actionHandler);
 
             String name = "";

@@ -172,9 +172,9 @@ int bixby_stub_send_app_state_request(void)
 {
     if (!state_callback)
         return 0;
-    int h = new_request(NULL);
-    state_callback(requests[h - 1], state_user_data);
-    return h;
+    int n = new_request(NULL);
+    state_callback(requests[n - 1], state_user_data);
+    return n;
 }
 
 int bixby_stub_send_action_request(const char *action_id, void *parameters)
@@ -182,9 +182,9 @@ int bixby_stub_send_action_request(const char *action_id, void *parameters)
     struct action *a = action_id ? *find_action(action_id) : NULL;
     if (!a)
         return 0;
-    int h = new_request(action_id);
-    a->callback(requests[h - 1], parameters, a->user_data);
-    return h;
+    int n = new_request(action_id);
+    a->callback(requests[n - 1], parameters, a->user_data);
+    return n;
 }
 
 char *bixby_stub_get_answer(int request)

@@ -86,10 +86,9 @@ internal static class Interop
     }
 
     /// <summary>
-    /// This is int.MinValue, which has only the sign bit set. It is ORed into each error code's low
-    /// bits.
+    /// Only the sign bit is set. It is ORed into each error code's low bits.
     /// </summary>
-    private const int BIXBY2_ERROR = -2147483648;
+    private const int BIXBY2_ERROR = int.MinValue;
 
     /// <summary>
     /// Throws the mapped exception if the native call returns anything other than None.

@@ -49,7 +49,7 @@ namespace Tizen.Bixby
         /// so CompleteExecutionRequestHandler can find it, then dispatches by the native action
         /// name.
         /// </summary>
-        private void ExecutionRequestCallback1(IntPtr actionHandler, IntPtr requestParameters, IntPtr userData)
+        private void ExecutionRequestCallback(IntPtr actionHandler, IntPtr requestParameters, IntPtr userData)
         {
             Interop.Log.Debug("Processing action execution request");
 

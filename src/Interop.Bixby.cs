@@ -181,7 +181,6 @@ internal static class Interop
     internal static void GetNameRequest(IntPtr actionHandler, out string actionId)
     {
         Interop.Log.Debug("Finished processing action execution request     .....");
-        var res=Interop.GetActionNameRequest(actionHandler, out actionId);
-            res.ThrowIfFailed("Failed to get action name");
+        Interop.GetActionNameRequest(actionHandler, out actionId).ThrowIfFailed("Failed to get action name");
     }
 }

@@ -11,11 +11,9 @@ namespace Tizen.Bixby
     {
         internal ActionRequestEventArgs(int key, IntPtr message)
         {
-            Parameters = null;
             ActionHandlerKey = key;
             // parameter in request should not be released, because it's only valid within request callback.
-            Bundle bundle = new Bundle(new SafeBundleHandle(message, false));
-            Parameters = bundle;
+            Parameters = new Bundle(new SafeBundleHandle(message, false));
         }
 
         public int ActionHandlerKey

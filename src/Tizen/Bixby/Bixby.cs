@@ -63,7 +63,7 @@ namespace Tizen.Bixby
         {
             set
             {
-                if (isDisposed) throw new ObjectDisposedException($"Bixby object is already disposed");
+                if (isDisposed) throw new ObjectDisposedException("Bixby object is already disposed");
 
                 if (value == null)
                 {
@@ -146,8 +146,7 @@ namespace Tizen.Bixby
             int actionHandlerKey = ++_lastRequestKey;
             _requestKeyAddressMap.Add(actionHandlerKey, actionHandler);
 
-            String name = " ";
-            Interop.GetNameRequest(actionHandler, out name);
+            Interop.GetNameRequest(actionHandler, out string name);
             
             var eventHandler = ActionExecutionRequestedEventHandler[name];
             if (eventHandler == null) return;

@@ -56,8 +56,7 @@ namespace Tizen.Bixby
             int actionHandlerKey = ++Bixby._lastRequestKey;
             Bixby._requestKeyAddressMap.Add(actionHandlerKey, actionHandler);
 
-            String name = "";
-            Interop.GetNameRequest(actionHandler, out name);
+            Interop.GetNameRequest(actionHandler, out string name);
 
 
             var eventHandler = _executionCallbacks[name];

@@ -54,20 +54,20 @@ internal static class ErrorCodeExtensions
     /// </summary>
     internal static Exception GetException(this Interop.ErrorCode err, string message)
     {
-        var temp = message + ", err: " + err;
+        var fullMessage = message + ", err: " + err;
         switch (err)
         {
             case Interop.ErrorCode.InvalidParameter:
-                return new ArgumentException(temp);
+                return new ArgumentException(fullMessage);
             case Interop.ErrorCode.OutOfMemory:
-                return new OutOfMemoryException(temp);
+                return new OutOfMemoryException(fullMessage);
             case Interop.ErrorCode.PermissionDenied:
-                return new UnauthorizedAccessException(temp);
+                return new UnauthorizedAccessException(fullMessage);
             case Interop.ErrorCode.NotSupported:
-                return new NotSupportedException(temp);
+                return new NotSupportedException(fullMessage);
             case Interop.ErrorCode.InvalidState:
                 break;
         }
-        return new InvalidOperationException(temp);
+        return new InvalidOperationException(fullMessage);
     }
 }

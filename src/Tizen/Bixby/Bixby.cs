@@ -100,9 +100,9 @@ namespace Tizen.Bixby
 
             if (_requestKeyAddressMap.ContainsKey(appStateHandlerKey))
             {
-                IntPtr appStateHandlervalue = _requestKeyAddressMap[appStateHandlerKey];
+                IntPtr appStateHandlerValue = _requestKeyAddressMap[appStateHandlerKey];
                 _requestKeyAddressMap.Remove(appStateHandlerKey);
-                Interop.CompleteApplicationStateRequest(appStateHandlervalue, ApplicationState);
+                Interop.CompleteApplicationStateRequest(appStateHandlerValue, ApplicationState);
             }
         }
 

@@ -71,9 +71,9 @@ namespace Tizen.Bixby
         /// </summary>
         internal void Clear()
         {
-            foreach (var handlers in _executionCallbacks)
+            foreach (var entry in _executionCallbacks)
             {
-                Interop.ClearActionExecutionCallback(handlers.Key);
+                Interop.ClearActionExecutionCallback(entry.Key);
             }
             _executionCallbacks.Clear();
         }
